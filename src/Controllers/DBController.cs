@@ -1,0 +1,95 @@
+using Mellavio.Model;
+using Mellavio.Model.DataBaseModel;
+using Mellavio.Utility;
+using SQLite;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace Mellavio.Controllers
+{
+    public static class DBController
+    {
+        /// <summary>
+        /// A new connection per call; every method opens its own.
+        /// </summary>
+        static SQLiteAsyncConnection NewConnection()
+        {
+            return new SQLiteAsyncConnection(FileHelper.Current.GetLocalFilePath(Constants.dbName), storeDateTimeAsTicks: true);
+        }
+
+        public static async Task CreateDataBase()
+        {
+            var db = NewConnection();
+            await db.CreateTableAsync<DbCart>();
+            await db.CreateTableAsync<DbBomCart>();
+        }
+
+        /// <summary>
+        /// Upsert keyed on AccountNumber: a lookup decides between insert and update, so each
+        /// account keeps at most one cart row.
+        /// </summary>
+        public static async Task SaveCartItem(DbCart item)
+        {
+            var db = NewConnection();
+            var result = await GetCartItem(item.AccountNumber);
+            if (result == null)
+            {
+                await db.InsertAsync(item);
+            }
+            else
+            {
+                // UpdateAsync matches on the table's primary key, so the item passed in must carry
+                // the key of the existing row.
+                await db.UpdateAsync(item);
+            }
+        }
+
+        public static async Task<DbCart> GetCartItem(int itemID)
+        {
+            var db = NewConnection();
+            var item = await db.Table<DbCart>().Where(x => x.AccountNumber == itemID).FirstOrDefaultAsync();
+            return item;
+        }
+
+        public static async Task SaveCartItem(DbBomCart item)
+        {
+            var db = NewConnection();
+            var result = await GetBomCartItem(item.AccountNumber);
+            if (result == null)
+            {
+                await db.InsertAsync(item);
+            }
+            else
+            {
+                await db.UpdateAsync(item);
+            }
+        }
+
+        public static async Task<DbBomCart> GetBomCartItem(int itemID)
+        {
+            var db = NewConnection();
+            var item = await db.Table<DbBomCart>().Where(x => x.AccountNumber == itemID).FirstOrDefaultAsync();
+            return item;
+        }
+
+        /// <summary>
+        /// Throws when the account has no row, so callers must expect an exception for an empty
+        /// cart.
+        /// </summary>
+        public static async Task RemoveCartItem(int itemID)
+        {
+            var db = NewConnection();
+            var item = await db.Table<DbCart>().Where(x => x.AccountNumber == itemID).FirstOrDefaultAsync();
+            if (item == null) throw new System.Exception("Item was not found in DataBase!");
+            await db.DeleteAsync(item);
+        }
+
+        public static async Task RemoveBOMCartItem(int itemID)
+        {
+            var db = NewConnection();
+            var item = await db.Table<DbBomCart>().Where(x => x.AccountNumber == itemID).FirstOrDefaultAsync();
+            if (item == null) throw new System.Exception("Item was not found in DataBase!");
+            await db.DeleteAsync(item);
+        }
+    }
+}
