@@ -1,7 +1,6 @@
 using Microsoft.AppCenter.Crashes;
 using Mellavio.Base;
 using Mellavio.Model;
-using Mellavio.Utilities;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;

@@ -52,13 +52,13 @@ namespace Mellavio
             set => Preferences.Set("TargetServer", (int)value);
         }
 
-        public bool AllowBom => Account?.AllowBom ?? false
+        public bool AllowBom => (Account?.AllowBom ?? false)
             && Authentication?.JobManagement?.UserConfig?.AllowBom == true;
 
         public bool AllowBomRelease => Authentication?.JobManagement?.UserConfig?.AllowBomRelease == true
             && (Account?.AllowBomRelease ?? false);
 
-        public bool AllowVas => Account?.AllowVas ?? false
+        public bool AllowVas => (Account?.AllowVas ?? false)
             && Authentication?.JobManagement?.UserConfig?.AllowVas == true;
 
         /// <summary>

@@ -1,6 +1,5 @@
 using Mellavio.Controllers;
 using Mellavio.Model;
-using Mellavio.Pages;
 using Microsoft.AppCenter.Crashes;
 using System;
 using System.Threading.Tasks;

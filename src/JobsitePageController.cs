@@ -81,6 +81,16 @@ namespace Mellavio
 
         QuantityPopup Popup;
 
+        public JobsitePageController(VasType type)
+        {
+            Type = type;
+            Popup = new QuantityPopup();
+            Popup.OkButton.Clicked += HandlePopupClosure;
+            Title = type.PrintedName();
+            IsReleaseVisible = type == VasType.ReleaseCart;
+            ReleaseButtonText = AppContext.Current.AllowVasRelease ? "Release" : "Submit";
+            Init().Forget();
+        }
 
         /// <summary>
         /// Only the release cart view saves when the page is left, because its QuantityField rows

@@ -1,5 +1,4 @@
 using Microsoft.AppCenter.Crashes;
-using Mellavio.Utilities;
 using System;
 using Xamarin.Forms;
 namespace Mellavio

@@ -24,6 +24,14 @@ namespace Mellavio
         }
 
         /// <summary>
+        /// The number of items GetVasItemList gives for the type.
+        /// </summary>
+        public static async Task<int> GetValuePage(VasType type)
+        {
+            return (await GetVasItemList(type))?.Count ?? 0;
+        }
+
+        /// <summary>
         /// Only AllItems and AtMellavio are limited; every other type accepts any quantity, zero
         /// included.
         /// </summary>

@@ -15,7 +15,7 @@ namespace Mellavio
     /// Page controller for the VAS screen; the title comes from the current account, and the
     /// release button tracks whether the cart holds any items.
     /// </summary>
-    public class VasPageController : BasePageController
+    public partial class VasPageController : BasePageController
     {
         #region Properties
 
@@ -48,13 +48,6 @@ namespace Mellavio
         #endregion
 
         #region Methods 
-
-        public void OnAppearing()
-        {
-            // Not awaited, so OnAppearing returns at once while the cart sync runs; errors are
-            // caught inside UpdateVasItems.
-            UpdateVasItems();
-        }
 
         void UpdateReleaseButton()
         {

@@ -7,7 +7,7 @@ namespace Mellavio
     /// <summary>
     /// Backs the landing page, which shows an item count per category and navigates into each list.
     /// </summary>
-    public class VasPageController : BasePageController
+    public partial class VasPageController : BasePageController
     {
         string allItems;
         public string AllItems
@@ -68,7 +68,7 @@ namespace Mellavio
                 var atMellavioValuePage = await VasController.GetValuePage(VasType.AtMellavio);
                 var notDeliveredValuePage = await VasController.GetValuePage(VasType.NotDelivered);
                 
-                CartController.LoadCart();
+                await CartController.LoadCart();
                 var historyValuePage = await VasController.GetValuePage(VasType.History);
 
                 AllItems = allValuePage + " Items";
@@ -90,24 +90,7 @@ namespace Mellavio
                 Hud.ShowToast(ex.Message);
             }
 
-        }
-
-        /// <summary>
-        /// History has its own page. Every other type, including ReleaseCart and Delivered, opens
-        /// JobsitePage with that type.
-        /// </summary>
-        public async void NavigateToVasPage(VasType type, ContentPage page)
-        {
-            bool isHistory = type == VasType.History;
-            string title = VasController.GetTitle(type);
-
-            if (isHistory)
-            {
-                await page.Navigation.PushAsync(new HistoryPage(title));
-                return;
-            }
-
-            await page.Navigation.PushAsync(new JobsitePage(type, title));
+            await UpdateVasItems();
         }
     }
 }

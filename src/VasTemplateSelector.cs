@@ -7,7 +7,7 @@ namespace Mellavio
     /// Picks each row's template from its ViewListItem. The template properties are assigned from
     /// XAML.
     /// </summary>
-    public class VasTemplateSelector : DataTemplateSelector
+    public class VasTemplateSelector : Xamarin.Forms.DataTemplateSelector
     {
         public DataTemplate Default { get; set; }
         public DataTemplate DeleteButton { get; set; }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.ComponentModel;
 using PropertyChanged;
 using Xamarin.Forms;
@@ -33,6 +35,22 @@ namespace Mellavio.Base
         {
             // Pops the top page of the main navigation stack.
             await App.Instance.MainNavigationPage.PopAsync();
+        }
+
+        protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
+        /// Stores the value and raises PropertyChanged only when it differs from the field.
+        /// </summary>
+        protected bool SetProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value)) return false;
+            field = value;
+            OnPropertyChanged(propertyName);
+            return true;
         }
 
         protected virtual void WhenPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)

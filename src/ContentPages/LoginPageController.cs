@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Essentials;
 using Mellavio.Base;
 using Mellavio.Controllers;
-using Mellavio.Services;
 
 namespace Mellavio.ContentPages
 {

@@ -2,7 +2,6 @@ using System;
 using Mellavio.Base;
 using Mellavio.Controllers;
 using Mellavio.Model;
-using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 
 namespace Mellavio.ContentPages

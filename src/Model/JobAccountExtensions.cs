@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using static System.StringComparison;
-using Extensions = Mellavio.Utility.Extensions;
 
 namespace Mellavio.Model
 {

@@ -23,6 +23,12 @@ namespace Mellavio.Model
     /// </summary>
     public class UserConfig
     {
+        [JsonProperty("allow_BOM")]
+        public bool AllowBom { get; set; }
+
+        [JsonProperty("allow_VAS")]
+        public bool AllowVas { get; set; }
+
         [JsonProperty("allow_BOM_release")]
         public bool AllowBomRelease { get; set; }
 

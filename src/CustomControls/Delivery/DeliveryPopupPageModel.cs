@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Rg.Plugins.Popup.Pages;
-using Rg.Plugins.Popup.Extensions;
 
 namespace Mellavio.CustomControls.Delivery
 {
