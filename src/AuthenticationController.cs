@@ -57,6 +57,7 @@ namespace Mellavio
                 if (!String.IsNullOrWhiteSpace(authenticationAccount?.Token))
                 {
                     AppContext.Current.Authentication = authenticationAccount;
+                    AppContext.Current.User = user;
                     return true;
                 }
             }

@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using System;
+using Xamarin.Essentials;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
@@ -17,13 +18,17 @@ namespace Mellavio
         {
             get
             {
-                return AppContext.Current.TargetServer switch
+                var url = AppContext.Current.TargetServer switch
                 {
                     TargetServer.Production => "https://mobile.vendor.example/MagicXPI/MgWebRequester.dll?",
                     TargetServer.Development => "https://devmobile.vendor.example/MagicXPI/MgWebRequester.dll?",
                     TargetServer.ProductionV2 => "https://mobile92.vendor.example//MagicXPI/MgWebRequester.dll?",
                     _ => throw new InvalidOperationException(),
                 };
+                // The "ServerAddress" setting, when set, replaces the scheme, host and port; the
+                // rest of the URL stays, so each target keeps its own path.
+                var address = Preferences.Get("ServerAddress", null);
+                return string.IsNullOrEmpty(address) ? url : address.TrimEnd('/') + url.Substring(url.IndexOf('/', "https://".Length));
             }
         }
 
