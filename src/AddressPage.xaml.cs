@@ -9,6 +9,7 @@ namespace Mellavio
         public AddressPage()
         {
             InitializeComponent();
+            addressList.ItemTemplate = CreateAddressItemTemplate();
             controller = new AddressPageController(this);
             BindingContext = controller;
         }

@@ -67,6 +67,7 @@ namespace Mellavio
                 var allValuePage = await VasController.GetValuePage(VasType.AllItems);
                 var atMellavioValuePage = await VasController.GetValuePage(VasType.AtMellavio);
                 var notDeliveredValuePage = await VasController.GetValuePage(VasType.NotDelivered);
+                var deliveredValuePage = await VasController.GetValuePage(VasType.Delivered);
                 
                 await CartController.LoadCart();
                 var historyValuePage = await VasController.GetValuePage(VasType.History);
@@ -74,6 +75,7 @@ namespace Mellavio
                 AllItems = allValuePage + " Items";
                 AtMellavio = atMellavioValuePage + " Items";
                 NotDelivered = notDeliveredValuePage + " Items";
+                DeliveredString = deliveredValuePage + " Items";
 
                 ReleaseCartString = $"{AppContext.Current.Cart?.Items?.Count ?? 0} Items";
                 HistoryString = historyValuePage + " Items";
