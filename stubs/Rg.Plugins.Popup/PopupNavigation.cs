@@ -21,6 +21,15 @@ namespace Rg.Plugins.Popup.Services
         /// </summary>
         public event EventHandler Changed;
 
+        /// <summary>
+        /// Drops every popup and listener without their disappearing; the platform calls it on Init.
+        /// </summary>
+        internal void Clear()
+        {
+            _stack.Clear();
+            Changed = null;
+        }
+
         public Task PushAsync(PopupPage page, bool animate = true)
         {
             _stack.Add(page);
