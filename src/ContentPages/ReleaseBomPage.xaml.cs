@@ -19,6 +19,11 @@ namespace Mellavio.ContentPages
             controller.OnBackPressed();
         }
 
+        void OnChangeMethod(object sender, EventArgs e)
+        {
+            controller.ShowDeliveryPopup();
+        }
+
         /// <summary>
         /// Submission is handled entirely by the controller. This handler only forwards the tap.
         /// </summary>

@@ -123,6 +123,25 @@ namespace Mellavio.ContentPages
 			// Delivery date defaults to two days from now.
 			DeliverOn = DateTime.Now.AddDays(2);
 		}
+		internal async void ShowDeliveryPopup()
+		{
+			var model = new CustomControls.Delivery.DeliveryPopupPageModel
+			{
+				Title = "Delivery Method",
+				PickerData = DeliveryController.Items.ConvertAll(x => new CustomControls.Delivery.DeliveryItem { Key = x.Key, Value = x.Value })
+			};
+			model.SelectedItem = model.PickerData.Find(x => x.Key.Equals(AppContext.Current.BomCart.DeliveryMethod));
+
+			model.HandleSubmit += async delegate (object sender, EventArgs e)
+			{
+				AppContext.Current.BomCart.DeliveryMethod = model.SelectedItem.Key;
+				Method = model.SelectedItem.Value;
+				await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(true);
+			};
+
+			await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(new CustomControls.Delivery.DeliveryPopup(model), true);
+		}
+
 		internal async void Submit()
 		{
 			IsSubmitEnabled = false;
