@@ -25,23 +25,13 @@ namespace Mellavio.Controllers
         }
 
         /// <summary>
-        /// Upsert keyed on AccountNumber: a lookup decides between insert and update, so each
-        /// account keeps at most one cart row.
+        /// Upsert keyed on AccountNumber in one statement, so each account keeps at most one cart
+        /// row and a load started after the save reads the saved cart.
         /// </summary>
         public static async Task SaveCartItem(DbCart item)
         {
             var db = NewConnection();
-            var result = await GetCartItem(item.AccountNumber);
-            if (result == null)
-            {
-                await db.InsertAsync(item);
-            }
-            else
-            {
-                // UpdateAsync matches on the table's primary key, so the item passed in must carry
-                // the key of the existing row.
-                await db.UpdateAsync(item);
-            }
+            await db.InsertOrReplaceAsync(item);
         }
 
         public static async Task<DbCart> GetCartItem(int itemID)
