@@ -32,7 +32,7 @@ namespace Mellavio
 
         void OnChangeAddress(object sender, EventArgs e)
         {
-            Navigation.PopAsync();
+            Navigation.PushAsync(new AddressPage());
         }
 
         /// <summary>
