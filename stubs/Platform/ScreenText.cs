@@ -164,7 +164,7 @@ namespace Stubs.Platform
         void DrawRow(Cell cell, int depth, Action tap)
         {
             var text = cell is TextCell textCell ? " " + OneLine(textCell.Text) + (string.IsNullOrEmpty(textCell.Detail) ? "" : " — " + OneLine(textCell.Detail)) : "";
-            Add(depth, "row:" + text, cell, tap);
+            Add(depth, "row:" + text + Colour(" bg=", (cell as ViewCell)?.View?.BackgroundColor ?? Color.Default), cell, tap);
             if (cell is ViewCell viewCell)
                 Walk(viewCell.View, depth + 1);
         }
