@@ -189,6 +189,8 @@ public class ShipTo
 {
     [JsonProperty("shipto")] public int Number { get; set; }
     [JsonProperty("address")] public string? Address { get; set; }
+    /// <summary>How the back end reports a ship-to lookup failure: one entry carrying only this.</summary>
+    [JsonProperty("error_message")] public string? ErrorMessage { get; set; }
 }
 
 public class BomMaterial
