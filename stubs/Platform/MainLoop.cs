@@ -11,8 +11,8 @@ namespace Stubs.Platform
     sealed class MainLoop : SynchronizationContext
     {
         static readonly TimeSpan Quiet = TimeSpan.FromMilliseconds(400);
-        static readonly TimeSpan LongQuiet = TimeSpan.FromSeconds(3);
-        static readonly TimeSpan Cap = TimeSpan.FromSeconds(15);
+        static readonly TimeSpan LongQuiet = TimeSpan.FromSeconds(10);
+        static readonly TimeSpan Cap = TimeSpan.FromSeconds(20);
 
         readonly object _gate = new object();
         readonly Queue<(SendOrPostCallback Callback, object State)> _queue = new Queue<(SendOrPostCallback, object)>();
