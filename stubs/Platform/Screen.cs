@@ -24,7 +24,7 @@ namespace Stubs.Platform
 
         readonly MainLoop _loop;
         readonly List<string> _notices = new List<string>();
-        readonly List<object> _dialogs = new List<object>(); // AlertArguments or ActionSheetArguments, oldest first
+        readonly List<AlertArguments> _dialogs = new List<AlertArguments>(); // oldest first
         readonly HashSet<NavigationPage> _watched = new HashSet<NavigationPage>();
         Application _app;
         bool _syncPosted;
@@ -40,7 +40,6 @@ namespace Stubs.Platform
             Current?.Detach();
             Current = this;
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (_, args) => _dialogs.Add(args));
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (_, args) => _dialogs.Add(args));
             PopupNavigation.Instance.Changed += OnPopupsChanged;
         }
 
@@ -123,7 +122,6 @@ namespace Stubs.Platform
         internal void Detach()
         {
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
-            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             PopupNavigation.Instance.Changed -= OnPopupsChanged;
             if (_app != null)
                 _app.PropertyChanged -= OnApplicationChanged;
@@ -226,7 +224,7 @@ namespace Stubs.Platform
             var verb = Next(ref rest).ToLowerInvariant();
             if (verb == "")
                 return;
-            if (_dialogs.Count > 0 && verb != "yes" && verb != "no" && verb != "choose" && verb != "back" && verb != "quit")
+            if (_dialogs.Count > 0 && verb != "yes" && verb != "no" && verb != "back" && verb != "quit")
             {
                 Notice("an alert is open: answer it with yes or no");
                 return;
@@ -236,9 +234,6 @@ namespace Stubs.Platform
                 case "yes":
                 case "no":
                     Answer(verb == "yes");
-                    return;
-                case "choose":
-                    Choose(rest.Trim());
                     return;
                 case "back":
                     Back();
@@ -316,40 +311,10 @@ namespace Stubs.Platform
                 Notice("no alert is open");
                 return;
             }
-            if (_dialogs[0] is AlertArguments alert)
-            {
-                _dialogs.RemoveAt(0);
-                alert.SetResult(yes && alert.Accept != null);
-            }
-            else if (_dialogs[0] is ActionSheetArguments sheet)
-            {
-                if (yes)
-                {
-                    Notice("choose a button of the sheet: choose N");
-                    return;
-                }
-                _dialogs.RemoveAt(0);
-                sheet.SetResult(sheet.Cancel);
-            }
+            var alert = _dialogs[0];
+            _dialogs.RemoveAt(0);
+            alert.SetResult(yes && alert.Accept != null);
         }
-
-        void Choose(string number)
-        {
-            var sheet = _dialogs.FirstOrDefault() as ActionSheetArguments;
-            var buttons = sheet == null ? null : SheetButtons(sheet);
-            if (sheet == null)
-                Notice("no action sheet is open");
-            else if (!int.TryParse(number, NumberStyles.None, CultureInfo.InvariantCulture, out var n) || n < 1 || n > buttons.Count)
-                Notice($"the sheet has no button {number}");
-            else
-            {
-                _dialogs.RemoveAt(0);
-                sheet.SetResult(buttons[n - 1]);
-            }
-        }
-
-        static List<string> SheetButtons(ActionSheetArguments sheet) =>
-            new[] { sheet.Destruction }.Where(button => button != null).Concat(sheet.Buttons ?? Enumerable.Empty<string>()).ToList();
 
         // The hardware back button.
         void Back()

@@ -52,15 +52,8 @@ namespace Stubs.Platform
             _drawingPage = true;
             if (Page is ContentPage page)
                 Walk(page.Content, 0);
-            switch (_dialogs.FirstOrDefault())
-            {
-                case AlertArguments alert:
-                    _lines.Add($"! alert: {alert.Title} — {alert.Message}" + (alert.Accept != null ? $" [yes: {alert.Accept}]" : "") + $" [no: {alert.Cancel}]");
-                    break;
-                case ActionSheetArguments sheet:
-                    _lines.Add($"! sheet: {sheet.Title}" + string.Concat(SheetButtons(sheet).Select((button, i) => $" [{i + 1}: {button}]")) + (sheet.Cancel != null ? $" [no: {sheet.Cancel}]" : ""));
-                    break;
-            }
+            if (_dialogs.FirstOrDefault() is AlertArguments alert)
+                _lines.Add($"! alert: {alert.Title} — {alert.Message}" + (alert.Accept != null ? $" [yes: {alert.Accept}]" : "") + $" [no: {alert.Cancel}]");
             if (showNotices)
                 lock (_notices)
                 {
