@@ -355,23 +355,13 @@ public static class ServerApp
         return Success(true);
     }
 
-    /// <summary>BomTranscation (src/Model/BomTranscation.cs).</summary>
-    class BomLine
+    /// <summary>
+    /// BomTranscation (src/Model/BomTranscation.cs): the fields a BOM history entry keeps, and the
+    /// account. The accepted line itself becomes the history entry.
+    /// </summary>
+    class BomLine : BomHistoryEntry
     {
         [JsonProperty("AN8")] public int An8 { get; set; }
-        [JsonProperty("customer_po")] public string? CustomerPo { get; set; }
-        [JsonProperty("po_override")] public string? PoOverride { get; set; }
-        [JsonProperty("mellavio_item_no")] public string? MellavioItemNo { get; set; }
-        [JsonProperty("po_line_no")] public string? PoLineNo { get; set; }
-        [JsonProperty("quantity")] public int Quantity { get; set; }
-        [JsonProperty("customer_item_no")] public string? CustomerItemNo { get; set; }
-        [JsonProperty("freight_code")] public string? FreightCode { get; set; }
-        [JsonProperty("requested_date")] public int RequestedDate { get; set; }
-        [JsonProperty("shipto")] public int ShipTo { get; set; }
-        [JsonProperty("DEL1")] public string? Contact { get; set; }
-        [JsonProperty("DEL2")] public string? Notes { get; set; }
-        [JsonProperty("user")] public string? User { get; set; }
-        [JsonProperty("release_no")] public string? ReleaseNo { get; set; }
     }
 
     /// <summary>
@@ -399,14 +389,12 @@ public static class ServerApp
         {
             m.ReleaseQty += l.Quantity;
             m.Remaining -= l.Quantity;
-            acct.BomHistory.Add(new BomHistoryEntry
-            {
-                OrderDate = Store.Julian(DateTime.Today), OrderNo = orderNo, CostCode = m.CostCode,
-                CustomerPo = l.CustomerPo, PoOverride = l.PoOverride, Quantity = l.Quantity,
-                CustomerItemNo = l.CustomerItemNo ?? m.CustomerItemNo, MellavioItemNo = m.MellavioItemNo,
-                InvoiceNo = "0", ReleaseNo = l.ReleaseNo, PoLineNo = l.PoLineNo, FreightCode = l.FreightCode,
-                RequestedDate = l.RequestedDate, ShipTo = l.ShipTo, Contact = l.Contact, Notes = l.Notes, User = l.User,
-            });
+            l.OrderDate = Store.Julian(DateTime.Today);
+            l.OrderNo = orderNo;
+            l.CostCode = m.CostCode;
+            l.CustomerItemNo ??= m.CustomerItemNo;
+            l.InvoiceNo = "0";
+            acct.BomHistory.Add(l);
         }
         return Success(true);
     }
