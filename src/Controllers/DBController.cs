@@ -44,15 +44,7 @@ namespace Mellavio.Controllers
         public static async Task SaveCartItem(DbBomCart item)
         {
             var db = NewConnection();
-            var result = await GetBomCartItem(item.AccountNumber);
-            if (result == null)
-            {
-                await db.InsertAsync(item);
-            }
-            else
-            {
-                await db.UpdateAsync(item);
-            }
+            await db.InsertOrReplaceAsync(item);
         }
 
         public static async Task<DbBomCart> GetBomCartItem(int itemID)
