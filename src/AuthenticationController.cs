@@ -161,6 +161,7 @@ namespace Mellavio
                         break;
                     case "CJ":
                         AppContext.Current.Account = account;
+                        Cache.ClearCache();
                         page = new MaterialTypePage();
                         break;
                     default:

@@ -42,12 +42,24 @@ namespace Mellavio.Tests
             screen = Do("tap " + Row(screen, "Lakeside Marina"));
             Assert.Contains("== MaterialTypePage", screen);
             Assert.Contains("- label: Lakeside Marina", screen);
+            Tap("VAS");
+            Assert.Contains("V-700", Tap("At Mellavio"));
+            Do("back", "back");
 
             screen = Tap("chevron_left_white");
             Assert.Contains("== SelectAccountPage", screen);
             Assert.Contains("Lakeside Marina", screen);
             screen = Tap("chevron_left_white");
             Assert.Contains("Lakeside Contractors", screen);
+
+            // Another job account shows its own lists, not the ones cached for the first.
+            screen = Do("tap " + Row(screen, "Northwind Builders"));
+            Do("tap " + Row(screen, "Northwind Library Annex"));
+            Tap("VAS");
+            screen = Tap("At Mellavio");
+            Assert.Contains("V-500", screen);
+            Assert.DoesNotContain("V-700", screen);
+            Do("back", "back");
 
             Tap("logout");
             Assert.Contains("== LoginPage", Do("yes"));
