@@ -71,6 +71,7 @@ namespace Mellavio
                 
                 await CartController.LoadCart();
                 var historyValuePage = await VasController.GetValuePage(VasType.History);
+                await UpdateVasItems();
 
                 AllItems = allValuePage + " Items";
                 AtMellavio = atMellavioValuePage + " Items";
@@ -91,8 +92,6 @@ namespace Mellavio
                 Hud.Dismiss();
                 Hud.ShowToast(ex.Message);
             }
-
-            await UpdateVasItems();
         }
     }
 }

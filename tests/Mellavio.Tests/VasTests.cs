@@ -60,8 +60,8 @@ namespace Mellavio.Tests
             Assert.Contains("button: Delivered\n- label: 2 Items", screen);
             Assert.Contains("button: All Items\n- label: 4 Items", screen);
             Assert.Contains("button: History\n- label: 4 Items", screen);
-            // The server's pending release quantity (V-400: 1) is synced into the cart.
-            Assert.Contains("button: Release Cart\n", screen);
+            // The server's pending release quantity (V-400: 1) is synced into the cart before it is counted.
+            Assert.Contains("button: Release Cart\n- label: 1 Items", screen);
             Assert.Contains("* toast: No items match this criteria", Tap("Not Delivered"));
             Assert.Contains("== JobsitePage", Tap("History"));
             screen = Do("back", "tap " + Number(screen, "Release Cart"));
