@@ -167,7 +167,7 @@ namespace Mellavio
             AreButtonsEnabled = false;
 
             var materials = await UserAccountController.DownloadMaterials();
-            var material = materials.Find(x => x.Type == type);
+            var material = materials?.Find(x => x.Type == type);
             // A category that is absent from the download opens nothing.
             if (material != null)
             {

@@ -92,7 +92,14 @@ namespace Mellavio.Tests
                 foreach (var session in Store.Sessions.Values)
                     session.Expires = DateTime.UtcNow.AddMinutes(-1);
 
-            Assert.Contains("== LoginPage", Tap("Gear"));
+            // The failed download opens nothing: no exception escapes on the main thread.
+            var errors = new System.IO.StringWriter();
+            var stderr = Console.Error;
+            Console.SetError(errors);
+            var screen = Tap("Gear");
+            Console.SetError(stderr);
+            Assert.Contains("== LoginPage", screen);
+            Assert.DoesNotContain("Unhandled exception", errors.ToString());
         }
     }
 }
