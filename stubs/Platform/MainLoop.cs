@@ -54,6 +54,7 @@ namespace Stubs.Platform
         // Counts async void methods in flight (button handlers, OnAppearing overrides).
         public override void OperationStarted() => Interlocked.Increment(ref _operations);
         public override void OperationCompleted() => Interlocked.Decrement(ref _operations);
+        public int Operations => Volatile.Read(ref _operations);
 
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {

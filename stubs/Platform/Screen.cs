@@ -149,9 +149,10 @@ namespace Stubs.Platform
             }
         }
 
-        bool WaitingForUser() => _dialogs.Count > 0 || Popup != null;
+        bool WaitingForUser() => _dialogs.Count > 0;
 
-        // Pumps until settled, then puts the current page on screen if it changed unnoticed.
+        // Pumps until settled, then puts the current page on screen if it changed unnoticed, and
+        // lays it out as a renderer does before the next touch, letting what new rows start finish.
         void Settle()
         {
             for (var round = 0; round < 10; round++)
@@ -160,7 +161,12 @@ namespace Stubs.Platform
                 var changed = false;
                 MainLoop.Guard(() => changed = Sync());
                 if (!changed)
-                    return;
+                {
+                    var running = _loop.Operations;
+                    Draw(false);
+                    if (_loop.Operations <= running)
+                        return;
+                }
             }
         }
 
