@@ -108,7 +108,17 @@ namespace Mellavio.ContentPages
         {
             // Copies cart lines into new cells, so edits to a cell do not reach the cart; Data is
             // null when no cart is loaded.
-            Data = AppContext.Current.BomCart?.Items?.Select(x => new BomCartCell() { Material = x.Material, Quantity = x.Quantity }).ToList();
+            Data = AppContext.Current.BomCart?.Items?.Where(x => string.IsNullOrWhiteSpace(Filter) || x.Material.ContrainsString(Filter)).Select(x => new BomCartCell() { Material = x.Material, Quantity = x.Quantity }).ToList();
+        }
+
+        protected override void WhenPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            base.WhenPropertyChanged(sender, e);
+
+            if (e.PropertyName == nameof(Filter))
+            {
+                LoadData();
+            }
         }
 
         /// <summary>

@@ -109,7 +109,7 @@ namespace Mellavio.Tests
         }
 
         [Fact]
-        public void CartEditsAreSavedAndLoadedAgainRemoveEmptiesItAndNextToasts()
+        public void CartEditsAreSavedAndLoadedAgainFilterKeepsMatchingLinesRemoveEmptiesItAndNextToasts()
         {
             LogIn("solo", "solo123");
             Tap("BOM");
@@ -121,11 +121,21 @@ namespace Mellavio.Tests
 
             LogIn("solo", "solo123");
             Tap("BOM");
+            AddLine("PO: PO-1001-B", "20");
             screen = Tap("Release Cart");
             Assert.Contains("entry \"\": 7", screen);
 
+            // The filter keeps the lines it matches, and a blank one shows them all again.
+            screen = Do("type " + Number(screen, "Filter...") + " coupling");
+            Assert.Contains("Item: B-11", screen);
+            Assert.DoesNotContain("Item: B-10", screen);
+            screen = Do("type " + Number(screen, "Filter...") + " ");
+            Assert.Contains("Item: B-10", screen);
+            Assert.Contains("Item: B-11", screen);
+
+            Tap("Remove");
             screen = Tap("Remove");
-            Assert.DoesNotContain("Item: B-11", screen);
+            Assert.DoesNotContain("Item: B-1", screen);
             Assert.Contains("* toast: No items for release", Tap("Next"));
         }
 
