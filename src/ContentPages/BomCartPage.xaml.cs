@@ -141,7 +141,7 @@ namespace Mellavio.ContentPages
         public async Task NextPage()
         {
             // Blocks moving on to address selection with an empty cart.
-            if(AppContext.Current.BomCart.Items.Count == 0)
+            if((AppContext.Current.BomCart?.Items?.Count ?? 0) == 0)
             {
                 Hud.ShowToast("No items for release");
                 return;

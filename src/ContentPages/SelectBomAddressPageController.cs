@@ -43,6 +43,8 @@ namespace Mellavio.ContentPages
 
 		public async void SelectAddress(ReleaseAddress address)
 		{
+			// A cleared selection arrives as null and picks nothing.
+			if (address == null) return;
 			// The address is stored on the cart before navigating, because the release page reads
 			// it from there.
 			AppContext.Current.BomCart.ReleaseAddress = address;

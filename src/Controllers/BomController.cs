@@ -106,9 +106,8 @@ namespace Mellavio.Controllers
 
             if (cart == null) throw new Exception("Unable to process BOM cart");
 
-            // Matches on item number only, so with one material under several POs the first
-            // matching line is removed.
-            var removed = cart.Items.FirstOrDefault(x => x.Material?.MellavioItemNumber == item.MellavioItemNumber);
+            // Matches on item number and PO, as SaveBomMaterialToCart keeps one line for each.
+            var removed = cart.Items.FirstOrDefault(x => x.Material?.MellavioItemNumber == item.MellavioItemNumber && x.Material?.CustomerPO == item.CustomerPO);
 
             if (removed == null) throw new Exception("Error: There is no such item in your Cart!");
 

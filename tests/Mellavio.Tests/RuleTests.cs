@@ -144,8 +144,9 @@ namespace Mellavio.Tests
             Assert.True(context.AllowBomRelease);
             Assert.False(context.AllowVasCart);
 
-            context.Account = new UserAccount { AllowBom = true };
+            context.Account = new UserAccount { AllowBom = true, AllowVas = true };
             config.AllowBom = true;
+            config.AllowVas = false;
             Assert.True(context.AllowBom);
             Assert.False(context.AllowVas);
             Assert.False(context.AllowBomRelease);
@@ -168,6 +169,9 @@ namespace Mellavio.Tests
             Assert.Equal(2, lines.Count);
             Assert.Equal(9, lines.Find(x => x.Material.CustomerPO == "PO-1001-A").Quantity);
             Assert.Equal(7, lines.Find(x => x.Material.CustomerPO == "PO-1001-B").Quantity);
+
+            Run(() => BomController.RemovedCartItem(second));
+            Assert.Equal("PO-1001-A", Assert.Single(AppContext.Current.BomCart.Items).Material.CustomerPO);
         }
 
         [Fact]
