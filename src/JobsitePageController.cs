@@ -101,7 +101,15 @@ namespace Mellavio
             
             if (Type == VasType.ReleaseCart)
             {
-                await CartController.SaveCart();
+                try
+                {
+                    await CartController.SaveCart();
+                }
+                catch (Exception ex)
+                {
+                    Crashes.TrackError(ex);
+                    Hud.ShowToast(ex.Message);
+                }
             }
         }
 

@@ -12,9 +12,10 @@ namespace Mellavio
     {
         public Button OkButton;
         /// <summary>
-        /// Handle_TextChanged keeps the text either blank or parseable as an int.
+        /// Handle_TextChanged keeps the text either blank or parseable as an int; blank reads as 0,
+        /// as UpdateTitle shows a zero cart quantity.
         /// </summary>
-        public int Quantity => Convert.ToInt32(entryField.Text);
+        public int Quantity => string.IsNullOrWhiteSpace(entryField.Text) ? 0 : Convert.ToInt32(entryField.Text);
 
         public QuantityPopup()
         {

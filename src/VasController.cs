@@ -100,7 +100,7 @@ namespace Mellavio
 
         public static async Task<List<DeliverOption>> GetDeliverOptions(int id)
         {
-            string key = "details";
+            string key = "details" + id;
 
             List<DeliverOption> result;
             var cached = Cache.Get<List<DeliverOption>>(key);

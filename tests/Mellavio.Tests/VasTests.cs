@@ -109,6 +109,9 @@ namespace Mellavio.Tests
             screen = Do("tap " + Near(screen, "V-100", "button: "));
             Assert.Contains("-- popup QuantityPopup\n- label: Item # V-100\n- label: Total quantity: 6", screen);
             Assert.DoesNotContain("-- popup", Tap("Cancel"));
+            // Done on the blank field of an item not in the cart reads 0 and closes the popup.
+            Do("tap " + Near(Screen.Render(), "V-100", "button: "));
+            Assert.DoesNotContain("-- popup", Tap("Done"));
 
             screen = AddToCart("V-100", 4);
             Assert.DoesNotContain("-- popup", screen);
