@@ -84,6 +84,10 @@ namespace Mellavio
             {
                 VersionSummary = await AuthenticationController.GetVersionSummary();
             }
+            catch (Exception ex)
+            {
+                Crashes.TrackError(ex);
+            }
             finally
             {
                 // Runs even when the request throws, and then acts on the last summary that

@@ -85,6 +85,16 @@ namespace Mellavio.Tests
             screen = LogIn("viewer", "viewer123");
             Assert.Contains("button: VAS (disabled)", screen);
             Assert.Contains("button: BOM (disabled)", screen);
+
+            // With the server gone the menu appears again, and its failed version check throws nothing.
+            var errors = new System.IO.StringWriter();
+            var stderr = Console.Error;
+            Console.SetError(errors);
+            Tap("Gear");
+            Server.StopAsync().GetAwaiter().GetResult();
+            Assert.Contains("== MaterialTypePage", Do("back"));
+            Console.SetError(stderr);
+            Assert.DoesNotContain("Unhandled exception", errors.ToString());
         }
 
         [Fact]
