@@ -42,7 +42,7 @@ namespace Mellavio
             // PostReleaseItems throws and the cart is kept for a retry.
             if (await PostReleaseItems())
             {
-                await RemoverCurrentCart();
+                await RemoveCurrentCart();
                 Cache.ClearCache();
                 // After the release the cart is rebuilt from items the server still reports with a
                 // release quantity.
@@ -134,12 +134,12 @@ namespace Mellavio
 
         public static void ClearCart()
         {
-            // Only the in-memory cart is reset; the stored copy remains until RemoverCurrentCart
+            // Only the in-memory cart is reset; the stored copy remains until RemoveCurrentCart
             // removes it.
             AppContext.Current.Cart = new Cart();
         }
 
-		public static async Task RemoverCurrentCart()
+		public static async Task RemoveCurrentCart()
 		{
 			await Controllers.DBController.RemoveCartItem(AppContext.Current.AccountNumber);
 			ClearCart();

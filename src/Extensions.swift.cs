@@ -42,7 +42,7 @@ public static class Extensions
     /// Returns the quantity still available once the cart's quantity for the same item is
     /// subtracted.
     /// </summary>
-    public static int CurrentQantity(this VasItem vasItem, Mellavio.VasType type)
+    public static int CurrentQuantity(this VasItem vasItem, Mellavio.VasType type)
     {
         int currentQuantity = 0;
 

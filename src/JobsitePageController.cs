@@ -144,7 +144,7 @@ namespace Mellavio
         void UpdateValues()
         {
             List<VasListItem> vasList = new List<VasListItem>();
-            List<VasItem> list = string.IsNullOrWhiteSpace(Filter) ? Items :  Items?.FindAll(x => x.ContainstString(Filter));
+            List<VasItem> list = string.IsNullOrWhiteSpace(Filter) ? Items :  Items?.FindAll(x => x.ContainsString(Filter));
 
             // Items is null until Init has loaded it. Values then keeps whatever it held before.
             if (list == null)
@@ -186,15 +186,15 @@ namespace Mellavio
                 if (Type == VasType.History)
                 {
                     vasList.Add(GetEnteredDate(item));
-                    vasList.Add(GetInvoicetDate(item));
+                    vasList.Add(GetInvoiceDate(item));
                     vasList.Add(GetReleaseByItem(item));
                     vasList.Add(GetOrderNumber(item));
                     // No invoice number gives null. The row is left out, since VasTemplateSelector
                     // would fail on a null entry.
-                    var ivoice = GetShippingInvoice(item);
-                    if (ivoice != null)
+                    var invoice = GetShippingInvoice(item);
+                    if (invoice != null)
                     {
-                        vasList.Add(ivoice);
+                        vasList.Add(invoice);
                     }
                     vasList.Add(GetReleaseNo(item));
                     vasList.Add(GetPoNumber(item));
@@ -211,7 +211,7 @@ namespace Mellavio
                 {
                     // Cart rows appear only if the account allows the cart. AtMellavio items
                     // always qualify; in AllItems an item needs a positive AllItems quantity.
-                    if (AppContext.Current.AllowVasCart && (Type == VasType.AtMellavio || item.CurrentQantity(VasType.AllItems) > 0))
+                    if (AppContext.Current.AllowVasCart && (Type == VasType.AtMellavio || item.CurrentQuantity(VasType.AllItems) > 0))
                     {
                         vasList.Add(GetCartQuantityItem(item));
 
@@ -262,7 +262,7 @@ namespace Mellavio
         /// An unset date shows as an empty string rather than null. This row, like the other date
         /// rows, has no Item.
         /// </summary>
-        VasListItem GetInvoicetDate(VasItem item)
+        VasListItem GetInvoiceDate(VasItem item)
         {
             return new VasListItem
             {
@@ -461,7 +461,7 @@ namespace Mellavio
         /// </summary>
         VasListItem GetQuantityItem(VasItem item, VasType type)
         {
-            var qty = item.CurrentQantity(type);
+            var qty = item.CurrentQuantity(type);
 
 
             return new VasListItem
@@ -537,7 +537,7 @@ namespace Mellavio
         /// </summary>
         public int QuantityChanged(VasListItem item, int quantity)
         {
-            if (!VasController.CheckQuantityInRealeaseScreen(quantity, item.Item))
+            if (!VasController.CheckQuantityInReleaseScreen(quantity, item.Item))
             {
                 var cartItem = item.Item.CartItem();
 

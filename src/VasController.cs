@@ -55,7 +55,7 @@ namespace Mellavio
         /// ReleaseCart has no limit of its own, so the check uses the type recorded on the cart
         /// entry with the same Item code.
         /// </summary>
-        public static bool CheckQuantityInRealeaseScreen(int quantity, VasItem item)
+        public static bool CheckQuantityInReleaseScreen(int quantity, VasItem item)
         {
             var cartItem = AppContext.Current.Cart.Items.Find(x => x.Item.Item == item.Item);
             return CheckQuantity(quantity, cartItem.Type, item);

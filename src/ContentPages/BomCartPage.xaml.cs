@@ -56,11 +56,11 @@ namespace Mellavio.ContentPages
 
             if (string.IsNullOrWhiteSpace(newValue)) return;
 
-            var isSucess = int.TryParse(newValue, out int q);
+            var isSuccess = int.TryParse(newValue, out int q);
 
             var entry = (Entry)sender;
 
-            if (!isSucess) //Revert back to old
+            if (!isSuccess) //Revert back to old
             {
                 entry.Text = e.OldTextValue;
                 return;
@@ -108,7 +108,7 @@ namespace Mellavio.ContentPages
         {
             // Copies cart lines into new cells, so edits to a cell do not reach the cart; Data is
             // null when no cart is loaded.
-            Data = AppContext.Current.BomCart?.Items?.Where(x => string.IsNullOrWhiteSpace(Filter) || x.Material.ContrainsString(Filter)).Select(x => new BomCartCell() { Material = x.Material, Quantity = x.Quantity }).ToList();
+            Data = AppContext.Current.BomCart?.Items?.Where(x => string.IsNullOrWhiteSpace(Filter) || x.Material.ContainsString(Filter)).Select(x => new BomCartCell() { Material = x.Material, Quantity = x.Quantity }).ToList();
         }
 
         protected override void WhenPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)

@@ -161,7 +161,7 @@ namespace Mellavio.ContentPages
         private void UpdateData()
         {
             // A null, empty or whitespace filter shows every material.
-            var items = string.IsNullOrWhiteSpace(Filter) ? Materials : Materials.FindAll(m => m.ContrainsString(Filter));
+            var items = string.IsNullOrWhiteSpace(Filter) ? Materials : Materials.FindAll(m => m.ContainsString(Filter));
             // Read once per rebuild. Existing cells keep the old value if the setting changes
             // later.
             var allowRelease = AppContext.Current.AllowBomRelease;

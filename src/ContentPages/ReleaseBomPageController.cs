@@ -17,17 +17,17 @@ namespace Mellavio.ContentPages
 		private DateTime _deliverOn;
 		private string _contact;
 		private string _notes;
-		private string _pOOverride;
+		private string _poOverride;
 		private string _releaseNo;
 
 		public string POOverride
 		{
-			get => _pOOverride;
+			get => _poOverride;
 			set
 			{
 				// Ordinal comparison, so only an exact text change raises PropertyChanged.
-				if (string.Equals(_pOOverride, value, StringComparison.Ordinal)) return;
-				_pOOverride = value;
+				if (string.Equals(_poOverride, value, StringComparison.Ordinal)) return;
+				_poOverride = value;
 				OnPropertyChanged();
 			}
 		}
@@ -176,12 +176,12 @@ namespace Mellavio.ContentPages
 
 				// Every transaction shares the same header values (contact, notes, PO override,
 				// release number) and differs only by material and quantity.
-				var transactions = new System.Collections.Generic.List<Model.BomTranscation>();
+				var transactions = new System.Collections.Generic.List<Model.BomTransaction>();
 				foreach (var item in cart.Items)
 				{
 					var material = item.Material;
 
-					transactions.Add(new Model.BomTranscation
+					transactions.Add(new Model.BomTransaction
 					{
 						An8 = an8,
 						CustomerPo = material.CustomerPO,

@@ -49,7 +49,7 @@ namespace Mellavio.Controllers
             return result;
         }
 
-        public static async Task<SuccessResponse> PostBomCart(List<BomTranscation> items)
+        public static async Task<SuccessResponse> PostBomCart(List<BomTransaction> items)
         {
             var urlAddress = BaseController.BASE_URL + "appname=IFSJobManagement&prgname=HTTP&arguments=-AHTTPJobManagement%23EPProcessBOMCart";
             return await Post<SuccessResponse>(urlAddress, items);

@@ -49,6 +49,6 @@ namespace Mellavio.Model
         /// Search filter over the Mellavio item number, description and cost code. Customer item
         /// number and PO are not searched.
         /// </summary>
-        public bool ContrainsString(string text) => MellavioItemNumber.ContainsString(text) || ItemDescription.ContainsString(text) || CostCode.ContainsString(text);
+        public bool ContainsString(string text) => MellavioItemNumber.ContainsString(text) || ItemDescription.ContainsString(text) || CostCode.ContainsString(text);
     }
 }

@@ -86,7 +86,7 @@ namespace Mellavio.Model
         /// <summary>
         /// Search filter over type, item, description, order number digits and note.
         /// </summary>
-        public bool ContainstString(string text) =>
+        public bool ContainsString(string text) =>
             Type.ContainsString(text)
             || Item.ContainsString(text)
             || Description.ContainsString(text)

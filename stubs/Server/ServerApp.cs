@@ -356,7 +356,7 @@ public static class ServerApp
     }
 
     /// <summary>
-    /// BomTranscation (src/Model/BomTranscation.cs): the fields a BOM history entry keeps, and the
+    /// BomTransaction (src/Model/BomTransaction.cs): the fields a BOM history entry keeps, and the
     /// account. The accepted line itself becomes the history entry.
     /// </summary>
     class BomLine : BomHistoryEntry

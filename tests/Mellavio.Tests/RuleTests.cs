@@ -62,17 +62,17 @@ namespace Mellavio.Tests
             Assert.True(VasController.CheckQuantity(6, VasType.AllItems, item));
             Assert.False(VasController.CheckQuantity(7, VasType.AllItems, item));
 
-            Assert.Equal(10, item.CurrentQantity(VasType.AtMellavio));
-            Assert.Equal(0, item.CurrentQantity(VasType.ReleaseCart));
+            Assert.Equal(10, item.CurrentQuantity(VasType.AtMellavio));
+            Assert.Equal(0, item.CurrentQuantity(VasType.ReleaseCart));
             CartController.AddToCart(item, 3, VasType.AllItems);
-            Assert.Equal(7, item.CurrentQantity(VasType.AtMellavio));
-            Assert.Equal(3, item.CurrentQantity(VasType.AllItems));
-            Assert.Equal(3, item.CurrentQantity(VasType.ReleaseCart));
-            Assert.Equal(10, item.CurrentQantity(VasType.Delivered));
+            Assert.Equal(7, item.CurrentQuantity(VasType.AtMellavio));
+            Assert.Equal(3, item.CurrentQuantity(VasType.AllItems));
+            Assert.Equal(3, item.CurrentQuantity(VasType.ReleaseCart));
+            Assert.Equal(10, item.CurrentQuantity(VasType.Delivered));
 
             // The release screen checks against the type the item was added from.
-            Assert.True(VasController.CheckQuantityInRealeaseScreen(6, item));
-            Assert.False(VasController.CheckQuantityInRealeaseScreen(7, item));
+            Assert.True(VasController.CheckQuantityInReleaseScreen(6, item));
+            Assert.False(VasController.CheckQuantityInReleaseScreen(7, item));
         }
 
         [Fact]

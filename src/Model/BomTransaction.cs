@@ -6,7 +6,7 @@ namespace Mellavio.Model
     /// Release request for one BOM line. Property names must keep matching the JSON keys the server
     /// reads.
     /// </summary>
-    public class BomTranscation
+    public class BomTransaction
     {
         [JsonProperty("AN8")]
         public int An8 { get; set; }
