@@ -57,10 +57,10 @@ namespace Mellavio
                 // Server items with a positive ReleaseQuantity are merged into the cart. The merge
                 // only adds items or raises quantities, so local edits are never lowered, e.g.
                 // local 5 and server 3 stay 5, while local 2 and server 3 become 3.
-                List<VasItem> itemsToPurge = (await VasController.GetVasItemList(VasType.AllItems)).FindAll(x => x.ReleaseQuantity > 0);
+                List<VasItem> itemsToMerge = (await VasController.GetVasItemList(VasType.AllItems)).FindAll(x => x.ReleaseQuantity > 0);
                 var cart = AppContext.Current.Cart;
 
-                foreach (var item in itemsToPurge)
+                foreach (var item in itemsToMerge)
                 {
                     var cartItem = cart.Items.Find(x => x.Item.Item == item.Item);
                     if (cartItem == null)
@@ -115,7 +115,7 @@ namespace Mellavio
             });
         }
 
-        public static async Task RemovedCartItem(VasItem item)
+        public static async Task RemoveCartItem(VasItem item)
         {
             var cart = AppContext.Current.Cart;
             if (cart == null)

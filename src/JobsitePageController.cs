@@ -514,7 +514,7 @@ namespace Mellavio
             Hud.Show();
             try
             {
-                await CartController.RemovedCartItem(item.Item);
+                await CartController.RemoveCartItem(item.Item);
                 await Init();
                 Hud.ShowToast("Success");
             }

@@ -142,10 +142,10 @@ namespace Mellavio
         async Task PopToVas(ContentPage parentPage)
         {
 
-            var PageStack = parentPage.Navigation.NavigationStack.Reverse().ToList();
-            for (int i = 1; i < PageStack.Count; i++)
+            var pageStack = parentPage.Navigation.NavigationStack.Reverse().ToList();
+            for (int i = 1; i < pageStack.Count; i++)
             {
-                var page = PageStack[i];
+                var page = pageStack[i];
 
                 if (page is VasPage)
                 {

@@ -26,7 +26,7 @@ namespace Mellavio
         /// <summary>
         /// The number of items GetVasItemList gives for the type.
         /// </summary>
-        public static async Task<int> GetValuePage(VasType type)
+        public static async Task<int> GetItemCount(VasType type)
         {
             return (await GetVasItemList(type))?.Count ?? 0;
         }

@@ -16,11 +16,11 @@ namespace Mellavio
             set => SetProperty(ref allItems, value, nameof(AllItems));
         }
 
-        string postcountString;
+        string deliveredString;
         public string DeliveredString
         {
-            get => postcountString;
-            set => SetProperty(ref postcountString, value, nameof(DeliveredString));
+            get => deliveredString;
+            set => SetProperty(ref deliveredString, value, nameof(DeliveredString));
         }
 
         string atMellavio;
@@ -64,22 +64,22 @@ namespace Mellavio
 
             try
             {
-                var allValuePage = await VasController.GetValuePage(VasType.AllItems);
-                var atMellavioValuePage = await VasController.GetValuePage(VasType.AtMellavio);
-                var notDeliveredValuePage = await VasController.GetValuePage(VasType.NotDelivered);
-                var deliveredValuePage = await VasController.GetValuePage(VasType.Delivered);
+                var allItemsCount = await VasController.GetItemCount(VasType.AllItems);
+                var atMellavioCount = await VasController.GetItemCount(VasType.AtMellavio);
+                var notDeliveredCount = await VasController.GetItemCount(VasType.NotDelivered);
+                var deliveredCount = await VasController.GetItemCount(VasType.Delivered);
                 
                 await CartController.LoadCart();
-                var historyValuePage = await VasController.GetValuePage(VasType.History);
+                var historyCount = await VasController.GetItemCount(VasType.History);
                 await UpdateVasItems();
 
-                AllItems = allValuePage + " Items";
-                AtMellavio = atMellavioValuePage + " Items";
-                NotDelivered = notDeliveredValuePage + " Items";
-                DeliveredString = deliveredValuePage + " Items";
+                AllItems = allItemsCount + " Items";
+                AtMellavio = atMellavioCount + " Items";
+                NotDelivered = notDeliveredCount + " Items";
+                DeliveredString = deliveredCount + " Items";
 
                 ReleaseCartString = $"{AppContext.Current.Cart?.Items?.Count ?? 0} Items";
-                HistoryString = historyValuePage + " Items";
+                HistoryString = historyCount + " Items";
 
                 Hud.Dismiss();
 

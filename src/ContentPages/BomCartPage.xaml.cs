@@ -129,7 +129,7 @@ namespace Mellavio.ContentPages
         {
             try
             {
-                await BomController.RemovedCartItem(cell.Material);
+                await BomController.RemoveCartItem(cell.Material);
                 LoadData();
             } catch (Exception e)
             {

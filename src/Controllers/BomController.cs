@@ -100,7 +100,7 @@ namespace Mellavio.Controllers
             AppContext.Current.BomCart = cart;
         }
 
-        public static async Task RemovedCartItem(BomMaterial item)
+        public static async Task RemoveCartItem(BomMaterial item)
         {
             var cart = AppContext.Current.BomCart;
 
@@ -160,9 +160,9 @@ namespace Mellavio.Controllers
                 var cacheItem = Data[key];
 
                 // Expiry time, e.g. an entry set at 09:00 is served until 09:10.
-                var elapsed = cacheItem.date.AddMinutes(CacheDuration);
+                var expires = cacheItem.date.AddMinutes(CacheDuration);
 
-                if (elapsed > DateTime.Now)
+                if (expires > DateTime.Now)
                 {
                     // A stored value of another type also comes back as null.
                     return cacheItem.val as T;

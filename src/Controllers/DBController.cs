@@ -34,10 +34,10 @@ namespace Mellavio.Controllers
             await db.InsertOrReplaceAsync(item);
         }
 
-        public static async Task<DbCart> GetCartItem(int itemID)
+        public static async Task<DbCart> GetCartItem(int accountNumber)
         {
             var db = NewConnection();
-            var item = await db.Table<DbCart>().Where(x => x.AccountNumber == itemID).FirstOrDefaultAsync();
+            var item = await db.Table<DbCart>().Where(x => x.AccountNumber == accountNumber).FirstOrDefaultAsync();
             return item;
         }
 
@@ -47,10 +47,10 @@ namespace Mellavio.Controllers
             await db.InsertOrReplaceAsync(item);
         }
 
-        public static async Task<DbBomCart> GetBomCartItem(int itemID)
+        public static async Task<DbBomCart> GetBomCartItem(int accountNumber)
         {
             var db = NewConnection();
-            var item = await db.Table<DbBomCart>().Where(x => x.AccountNumber == itemID).FirstOrDefaultAsync();
+            var item = await db.Table<DbBomCart>().Where(x => x.AccountNumber == accountNumber).FirstOrDefaultAsync();
             return item;
         }
 
@@ -58,18 +58,18 @@ namespace Mellavio.Controllers
         /// Throws when the account has no row, so callers must expect an exception for an empty
         /// cart.
         /// </summary>
-        public static async Task RemoveCartItem(int itemID)
+        public static async Task RemoveCartItem(int accountNumber)
         {
             var db = NewConnection();
-            var item = await db.Table<DbCart>().Where(x => x.AccountNumber == itemID).FirstOrDefaultAsync();
+            var item = await db.Table<DbCart>().Where(x => x.AccountNumber == accountNumber).FirstOrDefaultAsync();
             if (item == null) throw new System.Exception("Item was not found in DataBase!");
             await db.DeleteAsync(item);
         }
 
-        public static async Task RemoveBOMCartItem(int itemID)
+        public static async Task RemoveBOMCartItem(int accountNumber)
         {
             var db = NewConnection();
-            var item = await db.Table<DbBomCart>().Where(x => x.AccountNumber == itemID).FirstOrDefaultAsync();
+            var item = await db.Table<DbBomCart>().Where(x => x.AccountNumber == accountNumber).FirstOrDefaultAsync();
             if (item == null) throw new System.Exception("Item was not found in DataBase!");
             await db.DeleteAsync(item);
         }

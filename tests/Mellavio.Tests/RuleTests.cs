@@ -170,7 +170,7 @@ namespace Mellavio.Tests
             Assert.Equal(9, lines.Find(x => x.Material.CustomerPO == "PO-1001-A").Quantity);
             Assert.Equal(7, lines.Find(x => x.Material.CustomerPO == "PO-1001-B").Quantity);
 
-            Run(() => BomController.RemovedCartItem(second));
+            Run(() => BomController.RemoveCartItem(second));
             Assert.Equal("PO-1001-A", Assert.Single(AppContext.Current.BomCart.Items).Material.CustomerPO);
         }
 
