@@ -226,7 +226,7 @@ namespace Mellavio
 					item["USER"] = AppContext.Current.Account.AccountName;
                     // Requires DeliverOn to be set; if it is null, .Value throws and the release
                     // is not sent.
-                    item["DLDT"] = (cart.DeliverOn).Value.ToJulian();
+                    item["DLDT"] = cart.DeliverOn.Value.ToJulian();
                     item["FRTH"] = cart.DeliveryMethod;
                     item["DSC1"] = cartItem.Item.Description;
                     item["address_override_flag"] = cart.AddressOverrideFlag;

@@ -8,7 +8,7 @@ public static class JulianExtensions
     /// </summary>
     public static DateTime? ToJulianDate(this int julian)
     {
-        return (julian <= 0) ? (DateTime?)null : new DateTime(1900 + (julian / 1000), 1, 1).AddDays((julian % 1000) - 1);
+        return (julian <= 0) ? null : new DateTime(1900 + (julian / 1000), 1, 1).AddDays((julian % 1000) - 1);
     }
 
     public static int ToJulian(this DateTime? date)

@@ -111,7 +111,7 @@ namespace Mellavio
         public async void OnUpdateApp()
         {
             // IsUpdateAppVisible becomes true only after a summary loads.
-            var uri = Device.RuntimePlatform == "iOS" ? VersionSummary.IosStoreUrl : VersionSummary.AndroidStoreUrl;
+            var uri = Device.RuntimePlatform == Device.iOS ? VersionSummary.IosStoreUrl : VersionSummary.AndroidStoreUrl;
             await Browser.OpenAsync(uri);
         }
 
@@ -157,7 +157,7 @@ namespace Mellavio
 
             var lateCountColor = lateCount == 0 ? Constants.Colors.Primary : Constants.Colors.Error;
             // Example: 3 late Gear items gives "Gear (3 late)" in the error color.
-            var textAddition = lateCount == 0 ? "" : $" ({lateCount.ToString()} late)";
+            var textAddition = lateCount == 0 ? "" : $" ({lateCount} late)";
 
             color(lateCountColor);
             // The label uses the enum member name, so renaming a MaterialType member changes the

@@ -67,7 +67,7 @@ namespace Mellavio
         {
             // Any edit that is not an int is reverted to the previous text; a blank field is
             // allowed so the user can clear it.
-            if (!string.IsNullOrWhiteSpace(sender.Text) && !int.TryParse(e.NewTextValue, out var newQty))
+            if (!string.IsNullOrWhiteSpace(sender.Text) && !int.TryParse(e.NewTextValue, out _))
                 sender.Text = e.OldTextValue;
         }
 

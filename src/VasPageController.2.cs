@@ -51,9 +51,7 @@ namespace Mellavio
 
         void UpdateReleaseButton()
         {
-            var cartItems = AppContext.Current.Cart.Items.Select(x => x.Item).ToList();
-
-            IsReleaseButtonEnabled = cartItems.Count > 0;
+            IsReleaseButtonEnabled = AppContext.Current.Cart.Items.Count > 0;
         }
 
         /// <summary>

@@ -169,7 +169,6 @@ namespace Mellavio.ContentPages
 			try
 			{
 				var cart = AppContext.Current.BomCart;
-				var time = DateTime.Now.MillisecondsSinceMidnight();
 				var deliveryJulian = DeliverOn.ToJulian();
 				var an8 = AppContext.Current.AccountNumber;
 				var user = AppContext.Current.User;
@@ -190,7 +189,7 @@ namespace Mellavio.ContentPages
 						Quantity = item.Quantity,
 						CustomerItemNo = material.CustomerItemNumber,
 						FreightCode = cart.DeliveryMethod,
-						RequestedDate = DeliverOn.ToJulian(),
+						RequestedDate = deliveryJulian,
 						ShipTo = cart.ReleaseAddress.ShipTo,
 						Contact = Contact, 
 						Notes = Notes,

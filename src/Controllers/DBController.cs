@@ -37,8 +37,7 @@ namespace Mellavio.Controllers
         public static async Task<DbCart> GetCartItem(int accountNumber)
         {
             var db = NewConnection();
-            var item = await db.Table<DbCart>().Where(x => x.AccountNumber == accountNumber).FirstOrDefaultAsync();
-            return item;
+            return await db.Table<DbCart>().Where(x => x.AccountNumber == accountNumber).FirstOrDefaultAsync();
         }
 
         public static async Task SaveCartItem(DbBomCart item)
@@ -50,8 +49,7 @@ namespace Mellavio.Controllers
         public static async Task<DbBomCart> GetBomCartItem(int accountNumber)
         {
             var db = NewConnection();
-            var item = await db.Table<DbBomCart>().Where(x => x.AccountNumber == accountNumber).FirstOrDefaultAsync();
-            return item;
+            return await db.Table<DbBomCart>().Where(x => x.AccountNumber == accountNumber).FirstOrDefaultAsync();
         }
 
         /// <summary>
