@@ -7,7 +7,7 @@ namespace Mellavio
     /// Picks each row's template from its ViewListItem. The template properties are assigned from
     /// XAML.
     /// </summary>
-    public class VasTemplateSelector : Xamarin.Forms.DataTemplateSelector
+    public class VasTemplateSelector : DataTemplateSelector
     {
         public DataTemplate Default { get; set; }
         public DataTemplate DeleteButton { get; set; }
