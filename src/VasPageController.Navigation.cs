@@ -4,7 +4,6 @@ using Mellavio.ContentPages;
 using Mellavio.Model;
 using Microsoft.AppCenter.Crashes;
 using System;
-using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
